@@ -330,6 +330,8 @@ namespace OpenXmlClass
                                                         {
                                                             endSession = true;
                                                             nextAttribute = false;
+                                                            edoc.ETextOut(iColumn, iRow, bStr, bBorder, bAlign, bStartNew,
+                                                                iSelectedFont, endSession);
                                                             edoc.SaveAndClose();
                                                         }
                                                         else
