@@ -3,6 +3,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Validation;
 using DocumentFormat.OpenXml.Wordprocessing;
 using OpenXmlClass;
 using Xunit;
@@ -19,7 +20,7 @@ namespace Tests
             var report = new ElevateDocX(dir, "text");
             report.ETextOut(0, 0, "Heading", 1, 0, false, 1, false);
             report.ETextOut(20, 0, "Middle", 0, 6, false, 0, false);
-            report.ETextOut(10, 0, "Right", 0, 2, false, 0, false);
+            report.ETextOut(10, 0, "Right", 0, 2, false, 2, false);
             report.ETextOut(0, 2, "Small", 0, 0, false, 2, false);
             report.ETextOut(0, 3, "Italic", 0, 0, false, 3, false);
             report.ETextOut(5, 0, "Second page", 0, 0, true, 0, false);
@@ -39,7 +40,9 @@ namespace Tests
                 Assert.NotNull(paragraphs[0].ParagraphProperties.ParagraphBorders.BottomBorder);
                 Assert.Null(paragraphs[2].ParagraphProperties.ParagraphBorders);
 
-                RunProperties heading = paragraphs[0].Descendants<RunProperties>().Single();
+                Assert.Empty(new OpenXmlValidator().Validate(doc).Select(v => v.Path.XPath + " " + v.Description));
+
+                RunProperties heading = paragraphs[0].Descendants<RunProperties>().First();
                 Assert.Equal(new[] { "Arial", "35" }, new[] { heading.RunFonts.Ascii.Value, heading.FontSize.Val.Value });
                 Assert.NotNull(heading.Bold);
                 RunProperties small = paragraphs[2].Descendants<RunProperties>().Single();

@@ -715,10 +715,10 @@ namespace OpenXmlClass
                     }
                     if (bAddBorder)
                     {
-                        paraprop.Append(_paragraphBorders.CloneNode(true));
+                        paraprop.ParagraphBorders = (ParagraphBorders)_paragraphBorders.CloneNode(true);
                     }
-                    // Paragraph properties are appended before any run, so the style, tabs and
-                    // border precede the text in the paragraph.
+                    // Paragraph properties are appended before any run, so the style, border and
+                    // tabs precede the text in the paragraph.
                     para1.Append(paraprop);
 
                     // Second pass over the column-sorted items, now emitting one run per item, or
@@ -865,7 +865,7 @@ namespace OpenXmlClass
                             }
                             if (bWatch)
                             {
-                                run1.Append(newRunProp);
+                                run1.RunProperties = newRunProp;
                             }
 
                             // The item's text goes into a fresh Text element per run, so items
