@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading.Tasks;
 using DocumentFormat.OpenXml.Packaging;
 using OpenXmlClass;
 using Xunit;
@@ -43,21 +44,30 @@ namespace Tests
         public void TabTitlesAreNamedShortenedAndMadeUnique()
         {
             string dir = Reports.NewFolder();
+            const string full = "Lift car loads at the top floor";
+            string fullTitle = "<Data Type=\"CETabTitle\" TabTitle=\"" + full + "\" />";
             File.WriteAllText(dir + "tabs.xml", Records.File(dir, "tabs.xlsx",
                 "<Data Type=\"CETabTitle\" TabTitle=\"\" />",
                 "<Data Type=\"CETabTitle\" TabTitle=\"Average distribution of car loads over full height\" />",
                 "<Data Type=\"CETabTitle\" TabTitle=\"Loads\" />",
                 "<Data Type=\"CETabTitle\" TabTitle=\"Loads\" />",
+                fullTitle, fullTitle, fullTitle, fullTitle,
                 Records.Text(1, 1, "a", 0, false),
                 Records.Text(1, 1, "b", 1, false),
                 Records.Text(1, 1, "c", 1, false),
                 Records.Text(1, 1, "d", 1, false),
+                Records.Text(1, 1, "e", 1, false),
+                Records.Text(1, 1, "f", 1, false),
+                Records.Text(1, 1, "g", 1, false),
+                Records.Text(1, 1, "h", 1, false),
                 Records.Text(0, 0, "", 0, true)));
 
-            Assert.True(ProcessTextFile.ProcessaTextFile(dir + "tabs.xml"));
+            var run = Task.Run(() => ProcessTextFile.ProcessaTextFile(dir + "tabs.xml"));
+            Assert.True(run.Wait(60000) && run.Result);
 
             SpreadsheetTests.Sheets(dir + "tabs.xlsx", out string[] names);
-            Assert.Equal(new[] { "Page 1", "distribution of car loads over", "Loads", "Loads1" }, names);
+            Assert.Equal(new[] { "Page 1", "distribution of car loads over", "Loads", "Loads1",
+                full, full.Substring(0, 30), full.Substring(0, 30) + "1", full.Substring(0, 29) }, names);
         }
     }
 }

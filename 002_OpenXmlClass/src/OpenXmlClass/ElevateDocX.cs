@@ -1742,8 +1742,8 @@ namespace OpenXmlClass
 
         /// <summary>
         /// Returns the title unchanged if it already sits at this page's slot. Otherwise it appends
-        /// counter digits until the title differs from every stored title, and goes back to a
-        /// shortened base if the digits push it past 31 characters.
+        /// counter digits until the title differs from every stored title, and goes back to its
+        /// base, one character shorter each time, if the digits push it past 31 characters.
         /// </summary>
         private string ValidateTabTitle(string sTabTitle, int iPage)
         {
@@ -1770,7 +1770,8 @@ namespace OpenXmlClass
                 // if the new added number causes the tab name to exceed 31, chop a character to get below and recheck the contains
                 if (sNewTabTitle.Length > 31)
                 {
-                    sNewTabTitle = sTabTitle.Substring(0, sTabTitle.Length - 1);
+                    sTabTitle = sTabTitle.Substring(0, sTabTitle.Length - 1);
+                    sNewTabTitle = sTabTitle;
                 }
                 else
                 {
