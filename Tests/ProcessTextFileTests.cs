@@ -16,8 +16,10 @@ namespace Tests
                 "<Data Type=\"CEDataOut\" FieldName=\"ElevateTitle\" FieldValue=\"Lift loads\" />",
                 "<Data Type=\"CETabTitle\" TabTitle=\" Loads \" Page=\"1\" />",
                 Records.Text(1, 1, "Floor", 0, false),
+                "<Data Type=\"CENote\" Text=\"not a known record\" />",
                 Records.Text(2, 1, "3", 0, false),
-                Records.Text(0, 0, "", 0, true)));
+                Records.Text(0, 0, "", 0, true),
+                "<Data Type=\"CElevateDocX\" />"));
 
             Assert.True(ProcessTextFile.ProcessaTextFile(dir + "book.xml"));
 
@@ -31,13 +33,19 @@ namespace Tests
         }
 
         [Fact]
-        public void FileNotStartingWithTheHeaderRecordIsRefused()
+        public void MissingBrokenOrHeaderlessRecordFilesAreRefused()
         {
             string dir = Reports.NewFolder();
             File.WriteAllText(dir + "bad.xml", "<Report>" + Records.Text(0, 0, "text", 0, true) + "</Report>");
 
             Assert.False(ProcessTextFile.ProcessaTextFile(dir + "bad.xml"));
             Assert.Equal(new[] { dir + "bad.xml" }, Directory.GetFiles(dir));
+
+            File.WriteAllText(dir + "cut.xml", Records.File(dir, "cut.docx", Records.Text(0, 0, "text", 0, false)).Replace("</Report>", ""));
+            File.WriteAllText(dir + "junk.xml", "not a record file");
+            Assert.False(ProcessTextFile.ProcessaTextFile(dir + "cut.xml"));
+            Assert.False(ProcessTextFile.ProcessaTextFile(dir + "junk.xml"));
+            Assert.False(ProcessTextFile.ProcessaTextFile(dir + "none.xml"));
         }
 
         [Fact]

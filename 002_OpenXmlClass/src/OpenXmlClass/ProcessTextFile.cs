@@ -84,6 +84,7 @@ namespace OpenXmlClass
                             catch (Exception Exc)
                             {
                                 string sExcMsg = "ReadToFollowing/MoveToFirstAttribute exception " + Exc.ToString();
+                                OkStatus = false;
                                 break;
                             }
                             elementName = textReader.Value;
@@ -93,7 +94,7 @@ namespace OpenXmlClass
                                     {
                                         // End of Transmission
                                         EDocDataOK = false;
-                                        OkStatus = false;
+                                        OkStatus = true;
                                         edoc.SaveAndClose();
                                         continue;
                                     }
@@ -148,7 +149,7 @@ namespace OpenXmlClass
                                                     }
                                             }
                                         }
-                                        if ((nAttrs > 0) && (aAttribute.Length > 0) && (aValue.Length > 0))
+                                        if ((nAttrs > 0) && (fieldName.Length > 0) && (fieldValue.Length > 0))
                                         {
                                             edoc.EDocData(fieldName, fieldValue);
                                         }
@@ -351,7 +352,7 @@ namespace OpenXmlClass
                                     }
                                 default:
                                     {
-                                        textReader.ReadEndElement();
+                                        textReader.MoveToElement();
                                         break;
                                     }
                             }
@@ -362,7 +363,12 @@ namespace OpenXmlClass
                 {
                     string sExcMsg = Exc.ToString();
                     System.Diagnostics.Trace.WriteLine(sExcMsg);
+                    OkStatus = false;
                 }
+            }
+            else
+            {
+                OkStatus = false;
             }
             return OkStatus;
         }
