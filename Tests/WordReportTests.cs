@@ -68,7 +68,10 @@ namespace Tests
             report.EImageOut(2, 0, 0, dir + "pic.png", false, 100, 100);
             report.EImageOut(0, 1, 0, dir + "missing.png", false, 10, 10);
             report.EImageOut(0, 2, 0, dir + "pic.jpeg", false, 10, 10);
-            report.ETextOut(0, 0, "", 0, 0, false, 0, true);
+            using (File.OpenRead(dir + "pic.png")) // another reader holds the picture open
+            {
+                report.ETextOut(0, 0, "", 0, 0, false, 0, true);
+            }
             report.SaveAndClose();
             Assert.True(report.AllOk, report.Status);
 

@@ -1349,9 +1349,9 @@ namespace OpenXmlClass
                 Int64Value iavDispHeightPt = 0;
                 // First pass over the file, only to read its pixel size and resolution; the bytes
                 // are embedded by a second, separate read below.
-                using (FileStream fsImageFile = new FileStream(sThisImageFileName, FileMode.Open))
+                using (FileStream fsImageFile = new FileStream(sThisImageFileName, FileMode.Open, FileAccess.Read))
+                using (System.Drawing.Image imageFile = System.Drawing.Image.FromStream(fsImageFile))
                 {
-                    System.Drawing.Image imageFile = System.Drawing.Image.FromStream(fsImageFile);
                     double dHres = imageFile.HorizontalResolution;
                     double dVres = imageFile.VerticalResolution;
 
@@ -1387,7 +1387,7 @@ namespace OpenXmlClass
                     // The image part type comes from the caller's extension mapping, and its
                     // relationship id is what the picture's Blip references below.
                     ImagePart imagepart = _MainDocumentPart.AddImagePart(iptType);
-                    using (FileStream stream = new FileStream(sThisImageFileName, FileMode.Open))
+                    using (FileStream stream = new FileStream(sThisImageFileName, FileMode.Open, FileAccess.Read))
                     {
                         imagepart.FeedData(stream);
                     }
