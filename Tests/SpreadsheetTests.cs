@@ -33,6 +33,7 @@ namespace Tests
             var report = new ElevateDocX(dir, "book.xlsx");
             report.ETextOut(1, 1, "Load", 0, 0, false, 0, false);
             report.ETextOut(28, 1, " 12.5 ", 0, 0, false, 0, false);
+            report.ETextOut(29, 1, "12,5", 0, 0, false, 0, false);
             report.ETextOut(2, 2, "Load", 0, 0, false, 0, false);
             report.EImageOut(3, 2, 0, dir + "none.png", false, 10, 10);
             report.ETextOut(1, 1, "Speed", 0, 0, true, 0, false);
@@ -42,9 +43,9 @@ namespace Tests
 
             string[][] sheets = Sheets(dir + "book.xlsx", out string[] names);
             Assert.Equal(new[] { "rId1", "rId2" }, names);
-            Assert.Equal(new[] { "A1 SharedString 0", "AB1 Number 12.5", "B2 SharedString 0" }, sheets[0]);
-            Assert.Equal(new[] { "A1 SharedString 1" }, sheets[1]);
-            Assert.Equal(new[] { "Load", "Speed" }, sheets[2]);
+            Assert.Equal(new[] { "A1 SharedString 0", "AB1 Number 12.5", "AC1 SharedString 1", "B2 SharedString 0" }, sheets[0]);
+            Assert.Equal(new[] { "A1 SharedString 2" }, sheets[1]);
+            Assert.Equal(new[] { "Load", "12,5", "Speed" }, sheets[2]);
         }
 
         [Fact]

@@ -1866,12 +1866,12 @@ namespace OpenXmlClass
 
             try
             {
-                // Double.TryParse uses the current culture, so which strings count as numbers
-                // depends on the machine's regional settings.
+                // Only plain invariant numbers count, with a point as the decimal separator and no
+                // group separators, as a number cell stores its text as it is.
                 if (Expression is string)
-                    isNum = Double.TryParse(Expression as string, out retNum);
+                    isNum = Double.TryParse(Expression as string, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out retNum);
                 else
-                    isNum = Double.TryParse(Expression.ToString(), out retNum);
+                    isNum = Double.TryParse(Expression.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out retNum);
                 return isNum;
             }
             catch { } // just dismiss errors but return false
