@@ -78,9 +78,10 @@ namespace OpenXmlClass
         /// <summary>
         /// Full output name, built by joining path and file name with nothing in between, plus
         /// ".docx" when neither known extension was given. Every later method branches on its
-        /// extension, so it must never change after construction.
+        /// extension, so it must never change after construction. It stays empty when the
+        /// constructor refuses the path or name, so the later extension checks match neither kind.
         /// </summary>
-        private string _sWordDocName;
+        private string _sWordDocName = "";
 
         /// <summary>
         /// Template break and tab elements. They are cloned each time they are used, because an
@@ -245,7 +246,7 @@ namespace OpenXmlClass
             _sPathName = sPathName;
             _sFileName = sFileName;
             // An empty or blank file name only records the status. Because everything else sits in
-            // the else branch, no package is created and _sWordDocName stays null.
+            // the else branch, no package is created and _sWordDocName stays empty.
             if (_sFileName.Trim().Length == 0)
             {
                 _sStatus = "zero length file name";
