@@ -70,7 +70,6 @@ namespace OpenXmlClass
                         EDocDataOK = edoc.AllOk;
 
                         string aValue = "";
-                        string bValue = "";
                         while (EDocDataOK)
                         {
                             iNoOfRecords += 1;
@@ -101,27 +100,27 @@ namespace OpenXmlClass
                                 case "CETabTitle":
                                     {
                                         // Retrieve Attributes
-                                        string bTabName = "";
-                                        string bPage = "";
+                                        string sTabName = "";
+                                        string sPage = "";
                                         while (textReader.MoveToNextAttribute()) // Returns false when there are no more attributes to view.
                                         {
                                             anAttribute = textReader.Name;
                                             aValue = textReader.Value;
                                             if ((anAttribute == "TabTitle") && (aValue.Trim().Length > 0))
                                             {
-                                                bTabName = aValue.Trim();
+                                                sTabName = aValue.Trim();
                                                 continue;
                                             }
                                             if ((anAttribute == "Page") && (aValue.Trim().Length > 0))
                                             {
-                                                bPage = aValue.Trim();
+                                                sPage = aValue.Trim();
                                             }
                                         }
-                                        if (bPage.Length < 1)
+                                        if (sPage.Length < 1)
                                         {
-                                            bPage = "-1";
+                                            sPage = "-1";
                                         }
-                                        edoc.EDocTabTitle(bTabName, bPage);
+                                        edoc.EDocTabTitle(sTabName, sPage);
                                         break;
                                     }
                                 case "CEDataOut":
@@ -159,9 +158,9 @@ namespace OpenXmlClass
                                 case "CEImageOut":
                                     {
                                         UInt16 iColumn = 0, iRow = 0;
-                                        string bStr = "", bImage = "";
-                                        UInt16 bAlign = 0, bBorder = 0,
-                                        bStartOnANewPage = 0;
+                                        string sText = "", sImage = "";
+                                        UInt16 iAlign = 0, iBorder = 0,
+                                        iStartOnANewPage = 0;
                                         UInt16 iMaxWidthMM = 0, iMaxHeightMM = 0,
                                         iSelectedFont = 0, iLastPage = 0;
                                         string aAttribute = "";
@@ -174,7 +173,7 @@ namespace OpenXmlClass
                                             if (!textReader.MoveToNextAttribute())
                                                 break;
                                             aAttribute = textReader.Name;
-                                            bValue = textReader.Value;
+                                            aValue = textReader.Value;
 
                                             switch (aAttribute)
                                             {
@@ -182,7 +181,7 @@ namespace OpenXmlClass
                                                     {
                                                         try
                                                         {
-                                                            iColumn = System.Convert.ToUInt16(bValue);
+                                                            iColumn = System.Convert.ToUInt16(aValue);
                                                         }
                                                         catch (Exception Exc)
                                                         {
@@ -196,7 +195,7 @@ namespace OpenXmlClass
                                                     {
                                                         try
                                                         {
-                                                            iRow = System.Convert.ToUInt16(bValue);
+                                                            iRow = System.Convert.ToUInt16(aValue);
                                                         }
                                                         catch (Exception Exc)
                                                         {
@@ -208,19 +207,19 @@ namespace OpenXmlClass
                                                     }
                                                 case "Text":
                                                     {
-                                                        bStr = bValue;
+                                                        sText = aValue;
                                                         break;
                                                     }
                                                 case "Image":
                                                     {
-                                                        bImage = bValue;
+                                                        sImage = aValue;
                                                         break;
                                                     }
                                                 case "MaxWidthMM":
                                                     {
                                                         try
                                                         {
-                                                            iMaxWidthMM = System.Convert.ToUInt16(bValue);
+                                                            iMaxWidthMM = System.Convert.ToUInt16(aValue);
                                                         }
                                                         catch (Exception Exc)
                                                         {
@@ -234,7 +233,7 @@ namespace OpenXmlClass
                                                     {
                                                         try
                                                         {
-                                                            iMaxHeightMM = System.Convert.ToUInt16(bValue);
+                                                            iMaxHeightMM = System.Convert.ToUInt16(aValue);
                                                         }
                                                         catch (Exception Exc)
                                                         {
@@ -247,39 +246,39 @@ namespace OpenXmlClass
                                                 case "Align":
                                                     try
                                                     {
-                                                        bAlign = System.Convert.ToUInt16(bValue);
+                                                        iAlign = System.Convert.ToUInt16(aValue);
                                                     }
                                                     catch (Exception Exc)
                                                     {
                                                         string sExcMsg = Exc.ToString();
                                                         System.Diagnostics.Trace.WriteLine(sExcMsg);
-                                                        bAlign = 0;
+                                                        iAlign = 0;
                                                     }
                                                     break;
                                                 case "Border":
                                                     try
                                                     {
-                                                        bBorder = System.Convert.ToUInt16(bValue);
+                                                        iBorder = System.Convert.ToUInt16(aValue);
                                                     }
                                                     catch (Exception Exc)
                                                     {
                                                         string sExcMsg = Exc.ToString();
                                                         System.Diagnostics.Trace.WriteLine(sExcMsg);
-                                                        bBorder = 0;
+                                                        iBorder = 0;
                                                     }
                                                     break;
                                                 case "StartOnANewPage":
                                                     try
                                                     {
-                                                        bStartOnANewPage = System.Convert.ToUInt16(bValue);
+                                                        iStartOnANewPage = System.Convert.ToUInt16(aValue);
                                                     }
                                                     catch (Exception Exc)
                                                     {
                                                         string sExcMsg = Exc.ToString();
                                                         System.Diagnostics.Trace.WriteLine(sExcMsg);
-                                                        bStartOnANewPage = 0;
+                                                        iStartOnANewPage = 0;
                                                     }
-                                                    if (bStartOnANewPage != 0)
+                                                    if (iStartOnANewPage != 0)
                                                     {
                                                         bStartNew = true;
                                                     }
@@ -289,14 +288,14 @@ namespace OpenXmlClass
                                                     }
                                                     if (elementName == "CEImageOut")
                                                     {
-                                                        if ((sFileName.EndsWith(".xlsx")) && (bStr.Length > 0))
+                                                        if ((sFileName.EndsWith(".xlsx")) && (sText.Length > 0))
                                                         {
-                                                            edoc.EImageOut(iColumn, iRow, bAlign, bImage, bStartNew, iMaxWidthMM,
-                                                                iMaxHeightMM, bStr);
+                                                            edoc.EImageOut(iColumn, iRow, iAlign, sImage, bStartNew, iMaxWidthMM,
+                                                                iMaxHeightMM, sText);
                                                         }
                                                         else
                                                         {
-                                                            edoc.EImageOut(iColumn, iRow, bAlign, bImage, bStartNew, iMaxWidthMM,
+                                                            edoc.EImageOut(iColumn, iRow, iAlign, sImage, bStartNew, iMaxWidthMM,
                                                                 iMaxHeightMM);
                                                         }
                                                         nextAttribute = false;
@@ -305,7 +304,7 @@ namespace OpenXmlClass
                                                 case "SelectedFont":
                                                     try
                                                     {
-                                                        iSelectedFont = System.Convert.ToUInt16(bValue);
+                                                        iSelectedFont = System.Convert.ToUInt16(aValue);
                                                     }
                                                     catch (Exception Exc)
                                                     {
@@ -319,7 +318,7 @@ namespace OpenXmlClass
                                                         // End of the Report !.
                                                         try
                                                         {
-                                                            iLastPage = System.Convert.ToUInt16(bValue);
+                                                            iLastPage = System.Convert.ToUInt16(aValue);
                                                         }
                                                         catch (Exception Exc)
                                                         {
@@ -331,14 +330,14 @@ namespace OpenXmlClass
                                                         {
                                                             endSession = true;
                                                             nextAttribute = false;
-                                                            edoc.ETextOut(iColumn, iRow, bStr, bBorder, bAlign, bStartNew,
+                                                            edoc.ETextOut(iColumn, iRow, sText, iBorder, iAlign, bStartNew,
                                                                 iSelectedFont, endSession);
                                                             edoc.SaveAndClose();
                                                         }
                                                         else
                                                         {
                                                             endSession = false;
-                                                            edoc.ETextOut(iColumn, iRow, bStr, bBorder, bAlign, bStartNew,
+                                                            edoc.ETextOut(iColumn, iRow, sText, iBorder, iAlign, bStartNew,
                                                                 iSelectedFont, endSession);
                                                         }
                                                         nextAttribute = false;
