@@ -84,12 +84,11 @@ namespace OpenXmlClass
         private string _sWordDocName = "";
 
         /// <summary>
-        /// Template break and tab elements. They are cloned each time they are used, because an
-        /// Open XML element can only have one parent.
+        /// Template break elements. They are cloned each time they are used, because an Open XML
+        /// element can only have one parent.
         /// </summary>
         private Break PageBreak = new Break();
         private Break LineBreak = new Break();
-        private TabChar _TabChar = new TabChar();
 
         private MainDocumentPart _MainDocumentPart;
         /// <summary>
@@ -569,11 +568,8 @@ namespace OpenXmlClass
             Array.Sort(arrDummy, TOComparer);
 
             int iCurrentRow = 0;
-            int iRangeMin = 0, iRangeMax = 0;
+            int iRangeMin = 0;
             int iNumberOfRows = 0;
-            iNumberOfRows = 0;
-            iNumberOfRows = 0;
-            k = 0;
             // Whenever the page counter is nonzero, the rows of this flush are preceded by a
             // paragraph that holds only a page break.
             if ((_CurrentPageNumber != 0))  // do this whenever it is not the first page
@@ -654,12 +650,9 @@ namespace OpenXmlClass
                     ParagraphStyleId paragraphstyleid = new ParagraphStyleId() { Val = "ElevateNormal" };
                     paraprop.Append(paragraphstyleid);
 
-                    new Run();
                     bool bAddTabDef = false;
                     bool bAddBorder = false;
                     DocumentFormat.OpenXml.Wordprocessing.Text text1 = new DocumentFormat.OpenXml.Wordprocessing.Text();
-                    bAddBorder = false;
-                    bAddTabDef = false;
                     for (int e = 0; e < arrOut.Length; e++)
                     {                      
                         // Each item adds exactly one tab stop at Col times 56, with the kind taken
@@ -710,8 +703,6 @@ namespace OpenXmlClass
                     }
                     if (bAddTabDef)
                     {
-                        Run run1 = new Run();
-                        run1.Append(_TabChar.CloneNode(true));
                         paraprop.Append(tabs1);
                     }
                     if (bAddBorder)
@@ -910,7 +901,6 @@ namespace OpenXmlClass
                 // Skips past the items just written. When iRangeMin reaches the array length,
                 // every row group has been written and the loop ends.
                 iRangeMin += iNumberOfRows;  // so next tiem we look after those we already did
-                iRangeMax = iRangeMin;
 
                 if (iRangeMin >= arrDummy.Length)
                 {
@@ -1273,7 +1263,6 @@ namespace OpenXmlClass
             }
             set
             {
-                _sStatus.Remove(0);
                 _sStatus = value;
                 _AllOk = false;
             }
@@ -1283,7 +1272,7 @@ namespace OpenXmlClass
         {
             get
             {
-                return ( _sPathName.ToString());
+                return ( _sPathName );
             }
         }
         public string FileName
@@ -1363,13 +1352,13 @@ namespace OpenXmlClass
                     // Pixels divided by dots per inch give inches, and times 25.4 gives
                     // millimetres. For example, 600 by 300 pixels at 96 dpi is 158.75 by 79.375
                     // mm.
-                    double dImageWidthInch = (double)iImageWidthPt / dHres;
-                    double dImageHeightInch = (double)iImageHeightPt / dVres;
+                    double dImageWidthInch = iImageWidthPt / dHres;
+                    double dImageHeightInch = iImageHeightPt / dVres;
                     double dImageWidthmm = dImageWidthInch * 25.4;
                     double dImageHeightmm = dImageHeightInch * 25.4;
 
-                    double dRatioY = dImageHeightmm / (double)iImageMaxHeightmm;
-                    double dRatioX = dImageWidthmm / (double)iImageMaxWidthmm;
+                    double dRatioY = dImageHeightmm / iImageMaxHeightmm;
+                    double dRatioX = dImageWidthmm / iImageMaxWidthmm;
 
                     // The larger of the two ratios decides the scale, so the picture fits both
                     // limits. Continuing the example with a 100 by 100 mm box: the ratios are
@@ -1392,8 +1381,6 @@ namespace OpenXmlClass
                     {
                         imagepart.FeedData(stream);
                     }
-                    Int64Value iiWidth = 36000 * iImageMaxWidthmm;  // maximum width of image ..is scaled down if necessary
-                    Int64Value iiHeight = 36000 * iImageMaxHeightmm; // maximum height of image ..is scaled down if necessary
 
                     // Each column moves the picture 127000 EMU to the right, which is 10 points at
                     // 12700 EMU per point.
@@ -1409,7 +1396,6 @@ namespace OpenXmlClass
                     RunProperties newRunProp1 = new RunProperties();
 
                     Drawing drawingImage = null;
-                    string Annotate = "      MaxWidth("+ iiWidth + "), MaxHeight("+ iiHeight + "), DispWidthMM("+ iavDispWidhtMM + "), DispHeightMM(" + iavDispHeightMM + "), Align( "+ iAlign + ")";
                     if (bToWord)
                     {
                         newRunProp1.Append(new NoProof());
@@ -1666,9 +1652,8 @@ namespace OpenXmlClass
                 // it is then replaced by the next free position.
                 iSheet = int.Parse(sSheet);
             }
-            catch (Exception a)
+            catch (Exception)
             {  //ignore
-                a.GetHashCode();  // avoid compile warning for unused var.
             }
             // Count plus one is the next free position; with two titles stored it becomes 3.
             if (iSheet < 1)
@@ -1680,7 +1665,7 @@ namespace OpenXmlClass
             // A blank title becomes "Page N" using the resolved position, for example "Page 3".
             if (sNewTabTitle.Trim().Length < 1)
             {
-                sNewTabTitle = "Page " + (object)iSheet;
+                sNewTabTitle = "Page " + iSheet;
             }
             // Thirty-one characters is the longest sheet name a spreadsheet accepts. Before
             // cutting, at most one of the three known leading phrases is removed.
@@ -1807,18 +1792,15 @@ namespace OpenXmlClass
             int dividend = 0;
             int modulo = 0;
             string columnName = String.Empty;
-            int columnIndex = 0;
 
-            columnIndex = columnOneIndexed;
-
-            dividend = columnIndex;
+            dividend = columnOneIndexed;
             // Base 26 without a zero digit: subtracting one before the modulo makes 26 map to "Z".
             // Traced: 28 gives modulo 1, "B", then dividend 1, "A", so "AB"; 27 gives "AA".
             while (dividend > 0)
             {
                 modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = (int)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
             return columnName;
         }
@@ -1908,7 +1890,7 @@ namespace OpenXmlClass
             textNeedle.Text = sNeedle;
             sharedStringItemNeedle.Append(textNeedle);
             // cycle through arr list looking for item
-            Text textItem = new Text();
+            Text textItem;
             // Linear search in list order; iReturn counts the position. Traced: with "Load" and
             // "Speed" stored, "Speed" returns 1, while a new "Mass" is appended and returns 2.
             foreach (SharedStringItem sharedstringitem in this._SharedStringItemList)
@@ -1938,26 +1920,23 @@ namespace OpenXmlClass
         /// </summary>
         private bool AddSheetData()
         {
-            SheetData celX;
+            SheetData sheetData;
 
-            bool bRetStat;
             try
             {
-                celX = new SheetData();
+                sheetData = new SheetData();
                 foreach (Row rowIterator in _RowList)
                 {
                     // The Row objects themselves are moved into the SheetData; _RowList is cleared
                     // at the start of the next spreadsheet flush, not here.
-                    celX.Append(rowIterator);
+                    sheetData.Append(rowIterator);
                 }
-                _SheetDataList.Add(celX);
-                bRetStat = true;
-                return bRetStat;
+                _SheetDataList.Add(sheetData);
+                return true;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.ToString();
             }
             return false;
         }
@@ -1968,26 +1947,22 @@ namespace OpenXmlClass
         /// </summary>
         private bool AddRow(int iRowIndex)
         {
-            Row rowX;
-            bool bRetStat;
             try
             {
 
-                _RowList.Add(rowX = new Row() { RowIndex = Convert.ToUInt32(iRowIndex) });
+                _RowList.Add(new Row() { RowIndex = Convert.ToUInt32(iRowIndex) });
 
                 //add each cell in current list to current row
 
-                foreach (Cell cellIterater in _CellList)
+                foreach (Cell cellIterator in _CellList)
                 {
-                    _RowList[_RowList.Count - 1].Append(cellIterater);
+                    _RowList[_RowList.Count - 1].Append(cellIterator);
 
                 }
-                bRetStat = true;
-                return bRetStat;
+                return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.ToString();
             }
             return false;
         }
@@ -2024,9 +1999,8 @@ namespace OpenXmlClass
 
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ex.ToString();
             }
             return false;
         }
@@ -2220,9 +2194,7 @@ namespace OpenXmlClass
             /// </summary>
             public int CompareTo(stTextOut c2, stTextOutComparer.ComparisonType comparisonType)
             {
-                stTextOutComparer.ComparisonType compareMethod = comparisonType;
-
-                switch (compareMethod)
+                switch (comparisonType)
                 {
                     case stTextOutComparer.ComparisonType.Row:
                         return (this.Row.CompareTo(c2.Row));
