@@ -220,13 +220,13 @@ namespace OpenXmlClass
         private string ElevateBuild()
         {
             /* this genrates a string containing the latest SVN Revision number of this file, Program......CS */
-            string NewString = "$Revision: 1259 $"; // won't do this directly as would replace the revision number!
+            string sRevision = "$Revision: 1259 $"; // won't do this directly as would replace the revision number!
             string sBuild = "x";
-            int DollarIndex = 0;
+            int ColonIndex = 0;
             // With no colon in the string the result stays "x".
-            if ((DollarIndex = NewString.IndexOf(":")) != -1)
+            if ((ColonIndex = sRevision.IndexOf(":")) != -1)
             {
-                sBuild = NewString.Substring(DollarIndex + 1);  // add one incase there is no white space between $ and the first numeral
+                sBuild = sRevision.Substring(ColonIndex + 1);  // add one incase there is no white space between $ and the first numeral
                 sBuild = sBuild.Replace('$', ' ');
                 sBuild = sBuild.Trim();
             }
@@ -376,7 +376,7 @@ namespace OpenXmlClass
 
                                 _iParagraphIndex = 0; // have not added any paragraph at this stage so we can use 0.,
                                 _CurrentPageNumber = 0;  // no pages to the doc yet
-                                _SelectedFont = 0;
+                                _SelectedFont = SELECT_NORMAL;
                                 // The bottom border is a single line of size 4, in eighths of a
                                 // point (half a point), with 1 point of space above the line and
                                 // the automatic colour.
@@ -493,7 +493,7 @@ namespace OpenXmlClass
         {
             // Queues a left-aligned text item with no border, using the last font code and the
             // current page. This overload never starts a new page and never flushes.
-            stTextOut TextOut = new stTextOut(iCol, iRow, sText, TA_LEFT, _CurrentPageNumber, _SelectedFont, BORDER_NONE, THIS_IS_NOT_AN_IMAGE, IMAGE_FILE_NAME_NOT_USED, NULL_IMAGE_ID, IMAGE_HEIGHT_ZERO, IMAGE_WIDTH_ZERO);
+            stTextOut TextOut = new stTextOut(iCol, iRow, sText, TA_LEFT, _CurrentPageNumber, _SelectedFont, BORDER_NONE, THIS_IS_NOT_AN_IMAGE, IMAGE_FILE_NAME_NOT_USED, NULL_IMAGE_ID, IMAGE_WIDTH_ZERO, IMAGE_HEIGHT_ZERO);
             _lstTextOut.Add(TextOut); // hold items in this list that go on the next page then dump the list to a page producing function when a new page marked
         }
         /// <summary>
@@ -559,17 +559,17 @@ namespace OpenXmlClass
             }
             // The queue is copied to an array and sorted by row. Items within a row may end up in
             // any order here, which is why each row group is sorted again by column below.
-            stTextOut[] arrDummy = new stTextOut[_lstTextOut.Count];
-            _lstTextOut.CopyTo(arrDummy);
+            stTextOut[] arrByRow = new stTextOut[_lstTextOut.Count];
+            _lstTextOut.CopyTo(arrByRow);
             stTextOutComparer TOComparer = new stTextOutComparer();
 
             // sort to order rows
             TOComparer.ComparisonMethod = stTextOutComparer.ComparisonType.Row;  // sort by rows first
-            Array.Sort(arrDummy, TOComparer);
+            Array.Sort(arrByRow, TOComparer);
 
             int iCurrentRow = 0;
             int iRangeMin = 0;
-            int iNumberOfRows = 0;
+            int iItemsInRow = 0;
             // Whenever the page counter is nonzero, the rows of this flush are preceded by a
             // paragraph that holds only a page break.
             if ((_CurrentPageNumber != 0))  // do this whenever it is not the first page
@@ -588,8 +588,8 @@ namespace OpenXmlClass
             while (aok)
             {
                 //first row
-                iCurrentRow = arrDummy[iRangeMin].Row;
-                iNumberOfRows = 0;
+                iCurrentRow = arrByRow[iRangeMin].Row;
+                iItemsInRow = 0;
 
 
 
@@ -612,14 +612,14 @@ namespace OpenXmlClass
                 }
 
                 // find end of 1st row and max value of columns for range in this page
-                for (i = iRangeMin; i < arrDummy.Length; i++)
+                for (i = iRangeMin; i < arrByRow.Length; i++)
                 {
                     // Counts how many consecutive items from iRangeMin share the current row; the
                     // first differing row, or the end of the array, stops the count.
-                    if (arrDummy[i].Row == iCurrentRow)
+                    if (arrByRow[i].Row == iCurrentRow)
                     {
-                        iNumberOfRows++;
-                        if ((i + 1) >= arrDummy.Length)
+                        iItemsInRow++;
+                        if ((i + 1) >= arrByRow.Length)
                         {
                             break;
                         }
@@ -631,10 +631,10 @@ namespace OpenXmlClass
                 }
 
                 // copy all the items for this row into an array and sort them by Col
-                stTextOut[] arrOut = new stTextOut[iNumberOfRows];
+                stTextOut[] arrOut = new stTextOut[iItemsInRow];
                 // Only this row's items are copied out and sorted by column, so tab stops and runs
                 // are created left to right.
-                Array.Copy(arrDummy, iRangeMin, arrOut, 0, iNumberOfRows);
+                Array.Copy(arrByRow, iRangeMin, arrOut, 0, iItemsInRow);
                 TOComparer.ComparisonMethod = stTextOutComparer.ComparisonType.Col;
                 Array.Sort(arrOut, TOComparer);
                 if (_sWordDocName.EndsWith(".docx", System.StringComparison.OrdinalIgnoreCase))
@@ -696,7 +696,7 @@ namespace OpenXmlClass
                         }
                         // One bordered item is enough for the whole paragraph to get the bottom
                         // border.
-                        if (arrOut[e].Border != 0)
+                        if (arrOut[e].Border != BORDER_NONE)
                         {
                             bAddBorder = true;
                         }
@@ -721,16 +721,16 @@ namespace OpenXmlClass
                         if (arrOut[e].bIsImage)
                         {
                             // add the image to the document as an image part of the matching type
-                            string sShortFileName = arrOut[e].sImageFullPathName;
+                            string sImageFileName = arrOut[e].sImageFullPathName;
                             // Images whose file is missing produce a visible " <Specified File
                             // (...) not found>" run instead of a picture.
-                            if (File.Exists(sShortFileName))
+                            if (File.Exists(sImageFileName))
                             {
                                 ImagePartType iptImagePartType = ImagePartType.Bmp;
                                 // text1 doubles as a marker: "Ok" means a supported extension was
                                 // found, and any other value holds the message already written.
                                 text1.Text = "Ok";
-                                string sEx = Path.GetExtension(sShortFileName);
+                                string sEx = Path.GetExtension(sImageFileName);
                                 sEx = sEx.ToLower();
                                 // The extension is lower-cased before matching, so "plan.JPG" maps
                                 // to Jpeg, while ".jpeg" and ".tiff" fall through to the
@@ -779,13 +779,13 @@ namespace OpenXmlClass
                                 if ((text1.Text == "Ok")&& (_sWordDocName.EndsWith(".docx", System.StringComparison.OrdinalIgnoreCase)))
                                 {
                                     Run run1 = new Run();
-                                    AddImageFromFileThisParagraphThisRun(arrOut[e].ui32ImageId, arrOut[e].Col, arrOut[e].Row, arrOut[e].Align,sShortFileName, iptImagePartType, para1,run1, arrOut[e].iImageMaxWidthInmm, arrOut[e].iImageMaxHeightInmm);
+                                    AddImageFromFileThisParagraphThisRun(arrOut[e].ui32ImageId, arrOut[e].Col, arrOut[e].Row, arrOut[e].Align,sImageFileName, iptImagePartType, para1,run1, arrOut[e].iImageMaxWidthInmm, arrOut[e].iImageMaxHeightInmm);
                                 }
                             }
                             else
                             {
                                 Run run1 = new Run();
-                                text1.Text = " <Specified File ("+sShortFileName+") not found>";
+                                text1.Text = " <Specified File ("+sImageFileName+") not found>";
                                 run1.Append(text1.CloneNode(true));
                                 para1.Append(run1);
                             }
@@ -800,7 +800,7 @@ namespace OpenXmlClass
                             bool bWatch = false;
                         
                             RunProperties newRunProp = new RunProperties();
-                            if (arrOut[e].SelectedFont != 0) // meaning there is some font value specified other than the normal 0
+                            if (arrOut[e].SelectedFont != SELECT_NORMAL) // meaning there is some font value specified other than the normal 0
                             {
                                 bWatch = true;
                                 // Font codes, with sizes in half points: 1 and any unlisted
@@ -809,7 +809,7 @@ namespace OpenXmlClass
                                 // style's 7 pt Times New Roman.
                                 switch (arrOut[e].SelectedFont)
                                 {
-                                    case 1: // this serves as a heading selection so..
+                                    case SELECT_HEADING_1: // this serves as a heading selection so..
 
                                         newRunProp = new RunProperties(
                                         new RunFonts() { Ascii = "Arial", HighAnsi = "Arial", ComplexScript = "Arial" },
@@ -817,14 +817,14 @@ namespace OpenXmlClass
                                         new FontSize() { Val = "35" },
                                         new FontSizeComplexScript() { Val = "35" });
                                             break;
-                                    case 2:
+                                    case SELECT_HEADING_2:
                                         newRunProp = new RunProperties(
                                         new RunFonts() { Ascii = "Arial", HighAnsi = "Arial", ComplexScript = "Arial" },
                                         new Bold(),
                                         new FontSize() { Val = "14" },
                                         new FontSizeComplexScript() { Val = "14" });
                                             break;
-                                    case 3:
+                                    case SELECT_HEADING_3:
                                         newRunProp = new RunProperties(
                                         new RunFonts() { Ascii = "Times New Roman", HighAnsi = "Times New Roman", ComplexScript = "Times New Roman" },
                                         new Italic(),
@@ -900,9 +900,9 @@ namespace OpenXmlClass
                 }
                 // Skips past the items just written. When iRangeMin reaches the array length,
                 // every row group has been written and the loop ends.
-                iRangeMin += iNumberOfRows;  // so next tiem we look after those we already did
+                iRangeMin += iItemsInRow;  // so next tiem we look after those we already did
 
-                if (iRangeMin >= arrDummy.Length)
+                if (iRangeMin >= arrByRow.Length)
                 {
                     aok = false; // exit loop ...done
                 }
@@ -1333,10 +1333,10 @@ namespace OpenXmlClass
             try
             {
 
-                Int64Value iavDispWidhtMM = 1000;
+                Int64Value iavDispWidthMM = 1000;
                 Int64Value iavDispHeightMM = 0;
-                Int64Value iavDispWidhtPt = 1000;
-                Int64Value iavDispHeightPt = 0;
+                Int64Value iavDispWidthEmu = 1000;
+                Int64Value iavDispHeightEmu = 0;
                 // First pass over the file, only to read its pixel size and resolution; the bytes
                 // are embedded by a second, separate read below.
                 using (FileStream fsImageFile = new FileStream(sThisImageFileName, FileMode.Open, FileAccess.Read))
@@ -1345,15 +1345,15 @@ namespace OpenXmlClass
                     double dHres = imageFile.HorizontalResolution;
                     double dVres = imageFile.VerticalResolution;
 
-                    int iImageWidthPt = imageFile.Width;
-                    int iImageHeightPt = imageFile.Height;
+                    int iImageWidthPx = imageFile.Width;
+                    int iImageHeightPx = imageFile.Height;
 
 
                     // Pixels divided by dots per inch give inches, and times 25.4 gives
                     // millimetres. For example, 600 by 300 pixels at 96 dpi is 158.75 by 79.375
                     // mm.
-                    double dImageWidthInch = iImageWidthPt / dHres;
-                    double dImageHeightInch = iImageHeightPt / dVres;
+                    double dImageWidthInch = iImageWidthPx / dHres;
+                    double dImageHeightInch = iImageHeightPx / dVres;
                     double dImageWidthmm = dImageWidthInch * 25.4;
                     double dImageHeightmm = dImageHeightInch * 25.4;
 
@@ -1368,11 +1368,11 @@ namespace OpenXmlClass
 
                     // The size is truncated to whole millimetres and then converted at 36000 EMU
                     // per millimetre, so 50 mm becomes 1800000.
-                    iavDispWidhtMM = (long)(dImageWidthmm / dzoom);
-                    iavDispWidhtPt = (long)(iavDispWidhtMM * 36000);
+                    iavDispWidthMM = (long)(dImageWidthmm / dzoom);
+                    iavDispWidthEmu = iavDispWidthMM * 36000;
 
                     iavDispHeightMM = (long)(dImageHeightmm / dzoom);
-                    iavDispHeightPt = (long)(iavDispHeightMM * 36000);
+                    iavDispHeightEmu = iavDispHeightMM * 36000;
                 }
                     // The image part type comes from the caller's extension mapping, and its
                     // relationship id is what the picture's Blip references below.
@@ -1388,8 +1388,8 @@ namespace OpenXmlClass
                     iiMarginCol = iiMarginCol * 127000; // shift per column
 
                     // Each row moves the picture 114300 EMU down, which is 9 points.
-                    Int64Value iiMarginRoom = iRow;
-                    iiMarginRoom = iiMarginRoom * 114300; // shift per row
+                    Int64Value iiMarginRow = iRow;
+                    iiMarginRow = iiMarginRow * 114300; // shift per row
 
 
                     // Create a RunProperties object for the run holding the image
@@ -1426,7 +1426,7 @@ namespace OpenXmlClass
                         if (iAlign == TA_RIGHT)
                         {
                             horizontalPosition1 = new DocumentFormat.OpenXml.Drawing.Wordprocessing.HorizontalPosition() { RelativeFrom = DocumentFormat.OpenXml.Drawing.Wordprocessing.HorizontalRelativePositionValues.RightMargin };
-                            horizontalPosition1.Append(new DocumentFormat.OpenXml.Drawing.Wordprocessing.PositionOffset() { Text = (-(long)iavDispWidhtPt).ToString() });
+                            horizontalPosition1.Append(new DocumentFormat.OpenXml.Drawing.Wordprocessing.PositionOffset() { Text = (-(long)iavDispWidthEmu).ToString() });
                         }
                         else
                         {
@@ -1440,18 +1440,18 @@ namespace OpenXmlClass
                         // The vertical position is always taken from the top margin of the page,
                         // shifted by the row offset, no matter where the paragraph falls.
                         DocumentFormat.OpenXml.Drawing.Wordprocessing.VerticalPosition verticalPosition1 = new DocumentFormat.OpenXml.Drawing.Wordprocessing.VerticalPosition() { RelativeFrom = DocumentFormat.OpenXml.Drawing.Wordprocessing.VerticalRelativePositionValues.TopMargin };
-                        verticalPosition1.Append(new DocumentFormat.OpenXml.Drawing.Wordprocessing.PositionOffset() { Text = (iiMarginRoom).ToString() });
+                        verticalPosition1.Append(new DocumentFormat.OpenXml.Drawing.Wordprocessing.PositionOffset() { Text = (iiMarginRow).ToString() });
                         anchor1.Append(verticalPosition1);
 
                         // Extent and the Transform2D extents below both use the scaled display
                         // size, so the frame and the picture match.
-                        anchor1.Append(new DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent() { Cx = iavDispWidhtPt, Cy = iavDispHeightPt });
+                        anchor1.Append(new DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent() { Cx = iavDispWidthEmu, Cy = iavDispHeightEmu });
                         anchor1.Append(
                             new DocumentFormat.OpenXml.Drawing.Wordprocessing.EffectExtent()
                             {
                                 LeftEdge = iiMarginCol,
                                 TopEdge = 0L,
-                                RightEdge = iiMarginRoom,
+                                RightEdge = iiMarginRow,
                                 BottomEdge = 0L
                             });
                         anchor1.Append(new DocumentFormat.OpenXml.Drawing.Wordprocessing.WrapNone());
@@ -1482,7 +1482,7 @@ namespace OpenXmlClass
                             new DocumentFormat.OpenXml.Drawing.Pictures.ShapeProperties(
                                 new DocumentFormat.OpenXml.Drawing.Transform2D(
                                     new DocumentFormat.OpenXml.Drawing.Offset() { X = 0L, Y = 0L },
-                                    new DocumentFormat.OpenXml.Drawing.Extents() { Cx = iavDispWidhtPt, Cy = iavDispHeightPt }
+                                    new DocumentFormat.OpenXml.Drawing.Extents() { Cx = iavDispWidthEmu, Cy = iavDispHeightEmu }
                                 ),
                                 new DocumentFormat.OpenXml.Drawing.PresetGeometry(new DocumentFormat.OpenXml.Drawing.AdjustValueList()) { Preset = DocumentFormat.OpenXml.Drawing.ShapeTypeValues.Rectangle }
                             )
@@ -1734,15 +1734,15 @@ namespace OpenXmlClass
         private string ValidateTabTitle(string sTabTitle, int iPage)
         {
             string sNewTabTitle = sTabTitle;
-            bool iExit = false;
+            bool bExit = false;
             // if this tab title is the title for this sheet already(we are simply updating text, ignore and exit
             if ((this._sTabTitleList.Count > (iPage - 1)) && (this._sTabTitleList[iPage - 1] == sTabTitle))
             {
                 // Re-sending the same title for the same page keeps it as is instead of numbering
                 // it against itself.
-                iExit = true;
+                bExit = true;
             }
-            while (iExit == false)
+            while (bExit == false)
             {
                 // is there already a tab name the same in the list?
                 int i = 1;
@@ -1761,7 +1761,7 @@ namespace OpenXmlClass
                 }
                 else
                 {
-                    iExit = true;
+                    bExit = true;
                 }
             }
 
@@ -1807,15 +1807,15 @@ namespace OpenXmlClass
 
         // to answer columnName in the above function when only a data is supplied, beware, 
         // this also works if a non char is added too, since in c#  A=65,B...Z+= 90
-        public static int ColumnNumberOneBased(string colAdress)
+        public static int ColumnNumberOneBased(string colAddress)
         {
             // Each character's code minus 64 gives its letter value (A is 1, Z is 26), and the
             // values are then weighted by powers of 26 from the right. Traced: "AA" gives 1 * 1 +
             // 1 * 26 = 27.
-            var arr = new int[colAdress.Length];
-            for (var i = 0; i < colAdress.Length; i++)
+            var arr = new int[colAddress.Length];
+            for (var i = 0; i < colAddress.Length; i++)
             {
-                arr[i] = Convert.ToInt32(colAdress[i]) - 64;
+                arr[i] = Convert.ToInt32(colAddress[i]) - 64;
             }
 
             var mul = 1; var res = 0;
