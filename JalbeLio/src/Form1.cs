@@ -110,7 +110,7 @@ namespace JalbeLio
                 List1AddString("Got Command Line Arguments");
                 foreach (string temp in cmdLine)
                 {
-                    List1AddString(temp.ToString());
+                    List1AddString(temp);
                     string textFilePath;
                     if (temp.StartsWith("Debug=true"))
                     {
@@ -147,7 +147,7 @@ namespace JalbeLio
             {
                 // The value is kept in Module1 and copied to Environment.ExitCode, which the
                 // process reports when it ends.
-                Module1.iRetVal = unchecked((Int32)(0xFFFF));
+                Module1.iRetVal = 0xFFFF;
 
                 Environment.ExitCode = Module1.iRetVal;
 
