@@ -11,7 +11,6 @@ namespace OpenXmlClass
         public static bool ProcessaTextFile(string sSourceFile)
         {
             bool OkStatus = true;
-            Int32 iNoOfRecords = 0;
             if (File.Exists(sSourceFile))
             {
                 try
@@ -72,7 +71,6 @@ namespace OpenXmlClass
                         string aValue = "";
                         while (EDocDataOK)
                         {
-                            iNoOfRecords += 1;
                             try
                             {
                                 if (!textReader.ReadToFollowing("Data"))
@@ -80,9 +78,8 @@ namespace OpenXmlClass
 
                                 textReader.MoveToFirstAttribute();
                             }
-                            catch (Exception Exc)
+                            catch (Exception)
                             {
-                                string sExcMsg = "ReadToFollowing/MoveToFirstAttribute exception " + Exc.ToString();
                                 OkStatus = false;
                                 break;
                             }
